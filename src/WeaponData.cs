@@ -272,7 +272,16 @@ public class WeaponData : ItemData
         );
     }
 
+    /// <summary>
+    /// Moves one round from Total into the magazine.
+    /// </summary>
     public void ReloadAmmoSingle()
     {
+        if (Magazine < ammoMagazineMax && (Total > 0 || infiniteAmmo))
+        {
+            Magazine += 1;
+            Total -= 1;
+        }
+        UnityEngine.Debug.Log(name + " Reloading single round - Ammo - Magazine: " + Magazine + " | Total: " + Total);
     }
 }

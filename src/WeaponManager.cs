@@ -113,7 +113,7 @@ public class WeaponManager : SerializedMonoBehaviour
 
     private int selectedWeapon = 0;
 
-    private bool triggerReleasedSinceLastShot;
+    private bool triggerReleasedSinceLastShot = true;
     private float nextShotTime;
 
     private Coroutine reloadingRoutine;
@@ -182,10 +182,11 @@ public class WeaponManager : SerializedMonoBehaviour
         FindWeapon();
 
         // While reloading, input goes only to the interrupt check, so shooting and the Reload key
-        // are ignored until the reload ends.
+        // are ignored until the reload ends; a trigger released meanwhile still counts.
         if (CurrentWeapon.IsReloading)
         {
             CheckForInteruptReload(CurrentWeapon);
+            triggerReleasedSinceLastShot |= Input.GetKeyUp(HotkeysManager.instance.Key("Shoot"));
             return;
         }
 
@@ -573,8 +574,33 @@ public class WeaponManager : SerializedMonoBehaviour
 
     public bool SubtractAmmo(WeaponData _weaponData, int _amount)
     {
+        Debug.Log("SubtractAmmo - WeaponData: " + _weaponData + " | Amount: " + _amount);
+        if (_weaponData.infiniteAmmo)
+        {
+            return true;
+        }
+
+        // Takes nothing unless the whole amount is there.
+        if (shareAmmoOfSameType)
+        {
+            AmmoPool pool = ammoPool[_weaponData.ammo.ammoType];
+            if (pool.total < _amount)
+            {
+                return false;
+            }
+            ammoPool[_weaponData.ammo.ammoType] = new AmmoPool(pool.total - _amount, pool.max);
+        }
+        else
+        {
+            if (_weaponData.Total < _amount)
+            {
+                return false;
+            }
+            _weaponData.Total -= _amount;
+        }
+
         UpdateAmmoUI();
-        return false;
+        return true;
     }
 
     private void SelectWeapon(Weapon _weapon)
@@ -585,11 +611,11 @@ public class WeaponManager : SerializedMonoBehaviour
         // up. This holds only because CreateWeapons instantiates one child per entry, in list
         // order.
         int selectedWeaponIndex = AvailableWeapons.IndexOf(GetWeaponByName(_weapon.data.name));
+        // The slot follows _weapon, so a respawn shows the starting weapon again.
+        selectedWeapon = selectedWeaponIndex;
 
         foreach (Transform weapon in weaponHolder)
         {
-            // The child shown is the one at selectedWeapon, but the unlock check uses the index of
-            // _weapon; the two must point at the same slot.
             if (i == selectedWeapon)
             {
                 if (AvailableWeapons[selectedWeaponIndex].data.unlocked || AvailableWeapons[selectedWeaponIndex].data.devMode)
@@ -636,8 +662,8 @@ public class WeaponManager : SerializedMonoBehaviour
         // actually select the weapon if it had changed
         if (_previousSelectedWeapon != selectedWeapon)
         {
-            // Switching to a locked weapon rolls selectedWeapon back to the slot of CurrentWeapon.
-            // IndexOf compares the scene instance with prefab entries and can return -1.
+            // Switching to a locked weapon rolls selectedWeapon back to the slot of CurrentWeapon,
+            // found by name, since CurrentWeapon is a copy of the prefab entry.
             if (AvailableWeapons[selectedWeapon].data.unlocked || AvailableWeapons[selectedWeapon].data.devMode)
             {
                 // Any running reload is stopped before the switch, so it cannot finish on the new
@@ -647,7 +673,7 @@ public class WeaponManager : SerializedMonoBehaviour
             }
             else
             {
-                selectedWeapon = AvailableWeapons.IndexOf(CurrentWeapon);
+                selectedWeapon = GetWeaponID(CurrentWeapon);
                 Debug.Log("Resetting selectedWeapon to CurrentWeapon (" + selectedWeapon + ")");
             }
             Debug.Log("Found weapon: " + CurrentWeapon.data.name);
@@ -1090,8 +1116,9 @@ public class WeaponManager : SerializedMonoBehaviour
                 {
                     StopReloading(_weapon);
                     // StopReloading ends the coroutine before AnimateReloading can clear
-                    // IsReloading, so the flag is cleared here by hand.
+                    // IsReloading, and before the interrupt is read, so both flags are cleared here.
                     _weapon.IsReloading = false;
+                    _weapon.interruptReload = false;
                 }
             }
 
