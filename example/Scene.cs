@@ -28,6 +28,8 @@ public static class Scene
         Engine.layers[8] = "Weapon";
         mouse = new Vector3(500, 500, 0);
         paused = false;
+        lastPlayer = null;
+        nextFootstep = 0;
         Engine.Load(Create, typeof(GameManager), typeof(MenuManager), typeof(HotkeysManager), typeof(InventoryManager),
             typeof(EquipmentManager), typeof(WeaponManager), typeof(PlayerSounds), typeof(IKHandling));
         WeaponManager.instance.onAmmoChanged += (burst, inMagazine, inTotal, max) => { magazine = inMagazine; total = inTotal; };

@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public bool activeSelf { get { return active; } }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); }
         }
@@ -116,11 +116,7 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value); }
-        }
+        public Transform parent { get { return parentTransform; } }
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {

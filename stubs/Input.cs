@@ -50,8 +50,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1000;
-        public static int height { get; set; } = 1000;
+        public static int width { get { return 1000; } }
+        public static int height { get { return 1000; } }
     }
 
     public class Camera : Behaviour

@@ -81,7 +81,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out bool value) && value; }
 
         public void SetCurrentClip(int _layer, AnimationClip _clip, float _normalizedTime)
         {

@@ -28,7 +28,7 @@ namespace UnityEngine
                     maxDistance = distance;
                     found = true;
                     Vector3 point = origin + direction * distance;
-                    hitInfo = new RaycastHit { point = point, normal = collider.Normal(point), distance = distance, collider = collider };
+                    hitInfo = new RaycastHit { point = point, normal = collider.Normal(point), collider = collider };
                 }
             return found;
         }
@@ -54,7 +54,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
         public Collider collider;
 
         public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
@@ -179,11 +178,7 @@ namespace UnityEngine
         public bool isKinematic;
         public Vector3 velocity;
 
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
+        public Vector3 position { get { return transform.position; } }
 
         public void MovePosition(Vector3 position)
         {
