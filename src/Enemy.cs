@@ -187,6 +187,12 @@ public class Enemy : Character
 
         while (percent <= 1)
         {
+            // A lunge stops where it is when the enemy dies, so it neither hurts nor wakes the agent.
+            if (!isAlive)
+            {
+                yield break;
+            }
+
             // Damage lands once, at the peak of the lunge, when percent passes 0.5.
             if (percent >= .5f && !hasAppliedDamage)
             {
@@ -245,10 +251,19 @@ public class Enemy : Character
         // the animator next updates.
         AnimatorStateInfo animatorState = animator.GetCurrentAnimatorStateInfo(0);
         AnimatorClipInfo[] animatorClipInfo = animator.GetCurrentAnimatorClipInfo(0);
-        // Fade waits for this time; for example, a 2 s clip at normalizedTime 0.25 gives 0.5 s.
-        lifetime = animatorClipInfo[0].clip.length * animatorState.normalizedTime;
+        // Fade waits for this time; for example, a 2 s clip at normalizedTime 0.25 gives 0.5 s. A
+        // looping clip counts its cycles in normalizedTime, so the wait is at most one clip length.
+        lifetime = animatorClipInfo[0].clip.length * Mathf.Clamp01(animatorState.normalizedTime);
 
         StartCoroutine(Fade());
+    }
+
+    private void OnDestroy()
+    {
+        if (targetEntity != null)
+        {
+            targetEntity.onDeath -= OnTargetDeath;
+        }
     }
 
     IEnumerator Fade()

@@ -55,9 +55,8 @@ public class ExplosiveBarrel : Character
                     Vector3 closestPoint = collider.ClosestPointOnBounds(transform.position);
                     float distance = Vector3.Distance(closestPoint, transform.position);
 
-                    // The ray only needs to hit something; what it hits is not checked, so it does
-                    // not test line of sight.
-                    if (damageable != null && Physics.Raycast(transform.position, collider.gameObject.transform.position - transform.position, out RaycastHit hit))
+                    // Only a collider that the ray reaches first takes damage, so cover blocks it.
+                    if (damageable != null && Physics.Raycast(transform.position, collider.gameObject.transform.position - transform.position, out RaycastHit hit) && hit.collider == collider)
                     {
                         // Damage the closestPoint using a damage curve
                         float damage = 1 - Mathf.Clamp01(distance / data.explosionRadius);

@@ -48,7 +48,7 @@ public class IKHandling : MonoBehaviour
             Debug.LogWarning("IK Target not setup on " + weapon.name);
         }
 
-        // Copied even when null; OnAnimatorIK then reads .position on a null target.
+        // Copied even when null; OnAnimatorIK then leaves that hand to the animation.
         LeftHandIKTarget = weapon.LeftHandIKTarget;
         RightHandIKTarget = weapon.RightHandIKTarget;
 
@@ -67,18 +67,24 @@ public class IKHandling : MonoBehaviour
         }
 
         // Left Hand
-        animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, LeftHandIKWeight);
-        animator.SetIKPosition(AvatarIKGoal.LeftHand, LeftHandIKTarget.position);
+        if (LeftHandIKTarget != null)
+        {
+            animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, LeftHandIKWeight);
+            animator.SetIKPosition(AvatarIKGoal.LeftHand, LeftHandIKTarget.position);
 
-        animator.SetIKRotationWeight(AvatarIKGoal.LeftHand, LeftHandIKWeight);
-        animator.SetIKRotation(AvatarIKGoal.LeftHand, LeftHandIKTarget.rotation);
+            animator.SetIKRotationWeight(AvatarIKGoal.LeftHand, LeftHandIKWeight);
+            animator.SetIKRotation(AvatarIKGoal.LeftHand, LeftHandIKTarget.rotation);
+        }
 
         // Right Hand
-        animator.SetIKPositionWeight(AvatarIKGoal.RightHand, RightHandIKWeight);
-        animator.SetIKPosition(AvatarIKGoal.RightHand, RightHandIKTarget.position);
+        if (RightHandIKTarget != null)
+        {
+            animator.SetIKPositionWeight(AvatarIKGoal.RightHand, RightHandIKWeight);
+            animator.SetIKPosition(AvatarIKGoal.RightHand, RightHandIKTarget.position);
 
-        animator.SetIKRotationWeight(AvatarIKGoal.RightHand, RightHandIKWeight);
-        animator.SetIKRotation(AvatarIKGoal.RightHand, RightHandIKTarget.rotation);
+            animator.SetIKRotationWeight(AvatarIKGoal.RightHand, RightHandIKWeight);
+            animator.SetIKRotation(AvatarIKGoal.RightHand, RightHandIKTarget.rotation);
+        }
     }
 
     /// <summary>

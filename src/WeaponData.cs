@@ -244,11 +244,14 @@ public class WeaponData : ItemData
     /// </summary>
     public void ReloadAmmo(bool _dropMagazineWhenReloading)
     {
+        // A dropped magazine takes its leftover rounds with it, so it is refilled from empty.
+        if (_dropMagazineWhenReloading)
+            Magazine = 0;
         //logic to reload based on how much ammo we can reload and how much we need
         int magReloadDifference = ammoMagazineMax - Magazine;
-        // Enough reserve to top up fully; e.g. max 10, magazine 3, Total 20 gives magazine 10,
-        // Total 13.
-        if (Total >= magReloadDifference)
+        // Enough reserve to top up fully, or infinite ammo; e.g. max 10, magazine 3, Total 20 gives
+        // magazine 10, Total 13.
+        if (Total >= magReloadDifference || infiniteAmmo)
         {
             Magazine = ammoMagazineMax;
             // Dropping the magazine discards its leftover rounds, charging a full magazine; in the

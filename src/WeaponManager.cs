@@ -133,6 +133,7 @@ public class WeaponManager : SerializedMonoBehaviour
     private const float devFireDelay = 1f;
     private bool devDebugWeapons = false;
     private bool devAutoFire = false;
+    private Coroutine devFireRoutine;
 
     #endregion
 
@@ -144,7 +145,10 @@ public class WeaponManager : SerializedMonoBehaviour
         if (instance == null)
             instance = this;
         else if (instance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         GameManager.instance.onPlayerRespawned += ResetPlayerWeapons;
         // Sets up the player found by name in the scene; respawns go through the event instead.
@@ -205,7 +209,8 @@ public class WeaponManager : SerializedMonoBehaviour
         }
 
         bool hasAmmo;
-        if (shareAmmoOfSameType)
+        // An infinite-ammo weapon may have no pool entry, and needs none.
+        if (shareAmmoOfSameType && !CurrentWeapon.data.infiniteAmmo)
         {
             // Auto reload starts once the magazine hits zero and ammo is left or infinite, which
             // keeps the empty click in Fire from repeating while a reload is possible.
@@ -304,7 +309,7 @@ public class WeaponManager : SerializedMonoBehaviour
 
         // The weapon is selected only after effects and attachments exist, so the first ammo and
         // state events see a fully set-up weapon.
-        if (startWithStartingWeapon)
+        if (startWithStartingWeapon && StartingWeapon != null)
         {
             SelectWeapon(StartingWeapon);
             Debug.Log("Player started with starting weapon: " + StartingWeapon.data.name);
@@ -370,9 +375,8 @@ public class WeaponManager : SerializedMonoBehaviour
             Debug.LogError("Starting weapon is null");
         }
         StartingWeapon = _weapon;
-        // Reads data.name right after the null check, so a missing starting weapon throws here
-        // after the error is logged.
-        Debug.Log("Starting weapon set: " + StartingWeapon.data.name);
+        if (StartingWeapon != null)
+            Debug.Log("Starting weapon set: " + StartingWeapon.data.name);
     }
 
     private void ClearWeapons()
@@ -770,8 +774,9 @@ public class WeaponManager : SerializedMonoBehaviour
 
         if (onWeaponState != null)
         {
-            // Empty is decided from the weapon's own Total even when the shared pool is in use.
-            if (CurrentWeapon.data.Magazine == 0 && CurrentWeapon.data.Total == 0)
+            // Empty is decided from the shared pool when it is in use; infinite ammo is never empty.
+            if (CurrentWeapon.data.Magazine == 0 && !CurrentWeapon.data.infiniteAmmo
+                && (shareAmmoOfSameType ? ammoPool[CurrentWeaponAmmoType].total : CurrentWeapon.data.Total) == 0)
             {
                 CurrentWeapon.WeaponState = WeaponState.Empty;
                 onWeaponState(WeaponState.Empty);
@@ -898,14 +903,19 @@ public class WeaponManager : SerializedMonoBehaviour
     {
         // Create a ray, position, looking forward
         Vector3 rayOrigin = CurrentWeapon.firePointTransform.position;
-        LineRenderer fireLine = CurrentWeapon.fireLines[0];
-        fireLine.SetPosition(0, CurrentWeapon.firePointTransform.position);
-        fireLine.enabled = true;
+        // Fire lines are a shooting effect, so a weapon without shooting effects draws none.
+        LineRenderer fireLine = CurrentWeapon.data.hasShootingEffects ? CurrentWeapon.fireLines[0] : null;
+        if (fireLine != null)
+        {
+            fireLine.SetPosition(0, CurrentWeapon.firePointTransform.position);
+            fireLine.enabled = true;
+        }
 
         RaycastHit _fireHit;
         if (Physics.Raycast(rayOrigin, CurrentWeapon.firePointTransform.transform.forward, out _fireHit, CurrentWeapon.data.range))
         {
-            fireLine.SetPosition(1, _fireHit.point);
+            if (fireLine != null)
+                fireLine.SetPosition(1, _fireHit.point);
 
             // Instantiate a hit indicator on where the bullet impact was
             Instantiate(CurrentWeapon.data.ammo.hitEffectPrefab, _fireHit.point, Quaternion.LookRotation(_fireHit.normal));
@@ -927,13 +937,15 @@ public class WeaponManager : SerializedMonoBehaviour
         // Otherwise, shoot the max range distance
         else
         {
-            fireLine.SetPosition(1, rayOrigin + CurrentWeapon.firePointTransform.transform.forward * CurrentWeapon.data.range);
+            if (fireLine != null)
+                fireLine.SetPosition(1, rayOrigin + CurrentWeapon.firePointTransform.transform.forward * CurrentWeapon.data.range);
             Debug.DrawLine(rayOrigin, rayOrigin + CurrentWeapon.firePointTransform.transform.forward * CurrentWeapon.data.range, Color.blue, 2f);
         }
 
         // wait a certain amount of time before proceeding
         yield return new WaitForSeconds(CurrentWeapon.data.effectsDuration);
-        fireLine.enabled = false;
+        if (fireLine != null)
+            fireLine.enabled = false;
     }
 
     private IEnumerator FireRaycastSpread()
@@ -942,16 +954,19 @@ public class WeaponManager : SerializedMonoBehaviour
         for (int i = 0; i < CurrentWeapon.data.spreadPelletCount; i++)
         {
             Vector3 hitPoint = FireSpreadRay();
-            // Needs one line renderer per pellet; SetupFireLine sizes the array from
-            // spreadPelletCount only for weapons with shooting effects.
-            CurrentWeapon.fireLines[i].SetPosition(0, CurrentWeapon.firePointTransform.position);
-            CurrentWeapon.fireLines[i].SetPosition(1, hitPoint);
-            CurrentWeapon.fireLines[i].enabled = true;
+            // One line renderer per pellet; SetupFireLine sizes the array from spreadPelletCount
+            // only for weapons with shooting effects, and the others draw no lines.
+            if (CurrentWeapon.data.hasShootingEffects)
+            {
+                CurrentWeapon.fireLines[i].SetPosition(0, CurrentWeapon.firePointTransform.position);
+                CurrentWeapon.fireLines[i].SetPosition(1, hitPoint);
+                CurrentWeapon.fireLines[i].enabled = true;
+            }
         }
 
         yield return new WaitForSeconds(CurrentWeapon.data.effectsDuration);
 
-        for (int i = 0; i < CurrentWeapon.data.spreadPelletCount; i++)
+        for (int i = 0; i < CurrentWeapon.data.spreadPelletCount && CurrentWeapon.data.hasShootingEffects; i++)
         {
             CurrentWeapon.fireLines[i].enabled = false;
         }
@@ -1053,7 +1068,7 @@ public class WeaponManager : SerializedMonoBehaviour
     public void Reload(Weapon _weapon)
     {
         bool hasAmmo;
-        if (shareAmmoOfSameType)
+        if (shareAmmoOfSameType && !CurrentWeapon.data.infiniteAmmo)
         {
             // The ammo check always uses CurrentWeapon's type and totals, not those of _weapon.
             hasAmmo = ammoPool[CurrentWeaponAmmoType].total > 0 ? true : false;
@@ -1145,9 +1160,10 @@ public class WeaponManager : SerializedMonoBehaviour
     {
         Debug.Log(_weapon.data.name + " - Reloading single round...");
 
-        // Draws one round at a time from the weapon's own Total, never from the shared pool, so
-        // with shareAmmoOfSameType on, single-round reloads leave the pool untouched.
-        while (_weapon.data.Magazine < _weapon.data.ammoMagazineMax && (_weapon.data.Total > 0 || _weapon.data.infiniteAmmo))
+        // Draws one round at a time from the shared pool when shareAmmoOfSameType is on, otherwise
+        // from the weapon's own Total.
+        while (_weapon.data.Magazine < _weapon.data.ammoMagazineMax && (_weapon.data.infiniteAmmo
+            || (shareAmmoOfSameType ? ammoPool[_weapon.data.ammo.ammoType].total : _weapon.data.Total) > 0))
         {
             // The interrupt flag is read once per round, so the round being loaded always finishes
             // before the reload stops.
@@ -1161,8 +1177,8 @@ public class WeaponManager : SerializedMonoBehaviour
             else
             {
                 yield return StartCoroutine(AnimateReloading(_weapon));
-                _weapon.data.Magazine += 1;
-                _weapon.data.Total -= 1;
+                if (SubtractAmmo(_weapon.data, 1))
+                    _weapon.data.Magazine += 1;
 
                 UpdateAmmoUI();
             }
@@ -1228,6 +1244,9 @@ public class WeaponManager : SerializedMonoBehaviour
         {
             if (shareAmmoOfSameType)
             {
+                // A dropped magazine takes its leftover rounds with it, so it is refilled from empty.
+                if (dropMagazineWhenReloading)
+                    _weapon.data.Magazine = 0;
                 int remainingInMagazine = _weapon.data.ammoMagazineMax - _weapon.data.Magazine;
                 // Copied into a local and written back as a new AmmoPool, so AmmoPool is treated
                 // as a value that must be replaced rather than edited.
@@ -1256,9 +1275,7 @@ public class WeaponManager : SerializedMonoBehaviour
                 // Refills the burst counter after every shared-pool reload, even when the magazine
                 // got fewer rounds than a burst.
                 _weapon.data.Burst = _weapon.data.ammoBurstCount;
-                // The pool total is clamped to the weapon's own ammoTotalMax, not to the pool's
-                // max, so a pool shared with a weapon of larger capacity can be cut down here.
-                total = Mathf.Clamp(total, 0, _weapon.data.ammoTotalMax);
+                total = Mathf.Clamp(total, 0, ammoPool[_weapon.data.ammo.ammoType].max);
                 ammoPool[_weapon.data.ammo.ammoType] = new AmmoPool(total, ammoPool[_weapon.data.ammo.ammoType].max);
                 Debug.Log(_weapon.data.name + " Reloading - AmmoPool - Total: " + ammoPool[_weapon.data.ammo.ammoType].total + " | Max: " + ammoPool[_weapon.data.ammo.ammoType].max);
             }
@@ -1560,11 +1577,10 @@ public class WeaponManager : SerializedMonoBehaviour
             devAutoFire = !devAutoFire;
             if (devAutoFire == true)
             {
-                // Stopping by string name only matches coroutines started by name; here it is
-                // started by IEnumerator, so the toggle can leave an older loop running until
-                // devAutoFire goes false.
-                StopCoroutine("DevFireWeapon");
-                StartCoroutine(DevFireWeapon(devFireDelay));
+                // An older loop still waiting out its delay is stopped, so only one fires.
+                if (devFireRoutine != null)
+                    StopCoroutine(devFireRoutine);
+                devFireRoutine = StartCoroutine(DevFireWeapon(devFireDelay));
             }
         }
 

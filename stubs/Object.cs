@@ -122,10 +122,6 @@ namespace UnityEngine
         {
             Engine.StopCoroutine(routine);
         }
-
-        /// <summary>Stops the coroutines started by that method name; this engine starts none by name,
-        /// so none match.</summary>
-        public void StopCoroutine(string methodName) { }
     }
 
     public class YieldInstruction { }

@@ -49,6 +49,12 @@ public class RuleTests
         data.Magazine = 3;
         data.ReloadAmmo(false);
         Assert.Equal(new[] { 6, 0 }, new[] { data.Magazine, data.Total });
+
+        WeaponData infinite = Data(true);
+        infinite.SetupAmmo(true);
+        infinite.Magazine = 3;
+        infinite.ReloadAmmo(false);
+        Assert.Equal(new[] { 10, -1 }, new[] { infinite.Magazine, infinite.Total });
     }
 
     [Fact]

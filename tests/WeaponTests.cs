@@ -36,6 +36,11 @@ public class WeaponTests : SceneTest
         Assert.Same(Current, changed);
         Assert.Equal("Pistol", changed.data.name);
         Assert.Equal(6, magazine);
+
+        WeaponManager second = new GameObject("WeaponManager").AddComponent<WeaponManager>();
+        Play("1");
+        Assert.True(second == null);
+        Assert.Equal(expected, Children(Player.weaponHolder));
     }
 
     [Fact]
@@ -55,6 +60,17 @@ public class WeaponTests : SceneTest
         Play("1 Mouse0 mouse=500,0");
         LineRenderer line = Current.fireLines[0];
         Assert.Equal(100, Vector3.Distance(line.GetPosition(0), line.GetPosition(1)), 3);
+
+        Current.data.hasShootingEffects = false;
+        Manager.AvailableWeapons[3].data.hasShootingEffects = false;
+        Manager.AvailableWeapons[3].data.unlocked = true;
+        Play("10");
+        Play("1 F1");
+        Play("1 Return");
+        Play("1 mouse=500,800");
+        Assert.Contains("Enemy took 4 damage", Play("1 Mouse0"));
+        Play("10 Alpha4");
+        Assert.Contains("Enemy took 2 damage", Play("1 Mouse0"));
     }
 
     [Fact]
@@ -206,6 +222,8 @@ public class WeaponTests : SceneTest
     public void TheSharedPoolKeepsOneTotalPerAmmoType()
     {
         Manager.shareAmmoOfSameType = true;
+        Manager.AvailableWeapons[3].data.unlocked = true;
+        Manager.AvailableWeapons[4].data.infiniteAmmo = true;
         Play("1 F1");
         Play("1 Return");
         int total = 0;
@@ -223,6 +241,20 @@ public class WeaponTests : SceneTest
         Assert.Equal(50, total);
         Assert.False(Manager.SubtractAmmo(Current.data, 51));
         Assert.Equal(50, total);
+
+        Play("1 Alpha4");
+        Play("1 Mouse0");
+        Play("11");
+        Play("1 Mouse0");
+        Play("1 R");
+        Play("60");
+        Assert.Equal(4, Current.data.Magazine);
+        Assert.Equal(48, total);
+
+        Play("1 Alpha5 mouse=500,1000");
+        Play("1 Mouse0");
+        Play("60");
+        Assert.Equal(1, Current.data.Magazine);
     }
 
     [Fact]

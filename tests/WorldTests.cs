@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 public class WorldTests : SceneTest
@@ -107,6 +108,24 @@ public class WorldTests : SceneTest
     }
 
     [Fact]
+    public void AnEnemyKilledMidLungeStopsThereAndFadesWithinOneClipLength()
+    {
+        // A looping chase clip in its fourth cycle.
+        Scene.enemy.GetComponent<Animator>().SetCurrentClip(0, new AnimationClip { name = "Chase", length = 2f }, 3.25f);
+        NavMeshAgent agent = Scene.enemy.GetComponent<NavMeshAgent>();
+        for (int frame = 0; frame < 200 && agent.enabled; frame++)
+            Play("1");
+        Assert.False(agent.enabled);
+        Scene.enemy.TakeDamage(100);
+
+        Play("30");
+        Assert.False(agent.enabled);
+        Assert.Equal(30f, Player.CurrentHealth);
+        Play("175");
+        Assert.True(Scene.enemy == null);
+    }
+
+    [Fact]
     public void TheEnemyStopsAttackingWhenThePlayerDies()
     {
         Player dead = Player;
@@ -158,6 +177,10 @@ public class WorldTests : SceneTest
         Manager.Weapons[1].GetComponent<Weapon>().LeftHandIKTarget.localPosition = new Vector3(0, 0, 0.4f);
         Play("1 Alpha2");
         Assert.Equal(Current.LeftHandIKTarget.position, animator.GetIKPosition(AvatarIKGoal.LeftHand));
+        Assert.Equal(Current.RightHandIKTarget.position, animator.GetIKPosition(AvatarIKGoal.RightHand));
+
+        Manager.Weapons[2].GetComponent<Weapon>().LeftHandIKTarget = null;
+        Play("1 Alpha3");
         Assert.Equal(Current.RightHandIKTarget.position, animator.GetIKPosition(AvatarIKGoal.RightHand));
     }
 
