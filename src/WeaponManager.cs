@@ -269,8 +269,8 @@ public class WeaponManager : SerializedMonoBehaviour
         weapon.fireLines = new LineRenderer[spreadPelletCount];
         for (int i = 0; i < spreadPelletCount; i++)
         {
-            GameObject newObj = Instantiate(weapon.data.prefabFireLine, weapon.firePointTransform.position, weapon.firePointTransform.rotation, weapon.firePointTransform.transform);
-            weapon.fireLines[i] = newObj.GetComponent<LineRenderer>();
+            GameObject fireLineObject = Instantiate(weapon.data.prefabFireLine, weapon.firePointTransform.position, weapon.firePointTransform.rotation, weapon.firePointTransform.transform);
+            weapon.fireLines[i] = fireLineObject.GetComponent<LineRenderer>();
         }
         Debug.Log(weapon.data.name + " | SetupFireLine length: " + weapon.fireLines.Length);
     }
@@ -1336,17 +1336,17 @@ public class WeaponManager : SerializedMonoBehaviour
         Debug.Log(_weapon.data.name + " - Setting up shooting effects...");
 
         // Parent every shooting effect to its own transform on the weapon
-        GameObject newObj = Instantiate(_weapon.data.prefabMuzzleFlash, _weapon.muzzleFlashTransform.position, 
+        GameObject muzzleFlashObject = Instantiate(_weapon.data.prefabMuzzleFlash, _weapon.muzzleFlashTransform.position, 
             _weapon.muzzleFlashTransform.rotation, _weapon.muzzleFlashTransform);
-        _weapon.muzzleFlash = newObj.GetComponent<ParticleSystem>();
+        _weapon.muzzleFlash = muzzleFlashObject.GetComponent<ParticleSystem>();
 
-        GameObject newObj1 = Instantiate(_weapon.data.prefabMuzzleFlashLight, _weapon.muzzleFlashLightTransform.position,
+        GameObject muzzleFlashLightObject = Instantiate(_weapon.data.prefabMuzzleFlashLight, _weapon.muzzleFlashLightTransform.position,
             _weapon.muzzleFlashLightTransform.rotation, _weapon.muzzleFlashLightTransform);
-        _weapon.muzzleFlashLight = newObj1.GetComponent<Light>();
+        _weapon.muzzleFlashLight = muzzleFlashLightObject.GetComponent<Light>();
 
-        GameObject newObj2 = Instantiate(_weapon.data.prefabMuzzleFlashAreaLight, _weapon.muzzleFlashAreaLightTransform.position,
+        GameObject muzzleFlashAreaLightObject = Instantiate(_weapon.data.prefabMuzzleFlashAreaLight, _weapon.muzzleFlashAreaLightTransform.position,
             _weapon.muzzleFlashAreaLightTransform.rotation, _weapon.muzzleFlashAreaLightTransform);
-        _weapon.muzzleFlashAreaLight = newObj2.GetComponent<Light>();
+        _weapon.muzzleFlashAreaLight = muzzleFlashAreaLightObject.GetComponent<Light>();
 
         Debug.Log(_weapon.data.name + " | Done setting up shooting effects!");
     }
