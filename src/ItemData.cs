@@ -31,7 +31,7 @@ public class ItemData : ScriptableObject
     /// </summary>
     public virtual void Use()
     {
-        UnityEngine.Debug.Log("Using " + name);
+        Debug.Log("Using " + name);
     }
 
     public void RemoveFromInventory()

@@ -200,13 +200,13 @@ public class WeaponData : ItemData
     public bool IsAmmoAtMax()
     {
         // With infinite ammo Total is -1, so this is never true then.
-        return (Total == ammoTotalMax) ? true : false;
+        return Total == ammoTotalMax;
     }
 
     public bool IsAmmoEmpty()
     {
         // With infinite ammo Total is -1, so this is never true then.
-        return (Total == 0) ? true : false;
+        return Total == 0;
     }
 
     //used to set default variables
@@ -229,7 +229,7 @@ public class WeaponData : ItemData
         // same result.
         Total = (infiniteAmmo) ? -1 : ammoStartingTotal;
         Max = (infiniteAmmo) ? -1 : ammoTotalMax;
-        UnityEngine.Debug.Log
+        Debug.Log
         (
             "Ammo setup for weapon: " + name + "!\n" +
             ((infiniteAmmo) ? "Using infinite ammo\n" : string.Empty) +
@@ -270,7 +270,7 @@ public class WeaponData : ItemData
         }
         // Every reload restores a full burst regardless of how many rounds were loaded.
         Burst = ammoBurstCount;
-        UnityEngine.Debug.Log(
+        Debug.Log(
             name + " Reloading - Ammo - Total: " + Total + " | Max: " + Max
         );
     }
@@ -285,6 +285,6 @@ public class WeaponData : ItemData
             Magazine += 1;
             Total -= 1;
         }
-        UnityEngine.Debug.Log(name + " Reloading single round - Ammo - Magazine: " + Magazine + " | Total: " + Total);
+        Debug.Log(name + " Reloading single round - Ammo - Magazine: " + Magazine + " | Total: " + Total);
     }
 }

@@ -214,11 +214,11 @@ public class WeaponManager : SerializedMonoBehaviour
         {
             // Auto reload starts once the magazine hits zero and ammo is left or infinite, which
             // keeps the empty click in Fire from repeating while a reload is possible.
-            hasAmmo = ammoPool[CurrentWeaponAmmoType].total > 0 ? true : false;
+            hasAmmo = ammoPool[CurrentWeaponAmmoType].total > 0;
         }
         else
         {
-            hasAmmo = CurrentWeapon.data.Total > 0 ? true : false;
+            hasAmmo = CurrentWeapon.data.Total > 0;
         }
 
         if (autoReload)
@@ -269,7 +269,7 @@ public class WeaponManager : SerializedMonoBehaviour
         weapon.fireLines = new LineRenderer[spreadPelletCount];
         for (int i = 0; i < spreadPelletCount; i++)
         {
-            GameObject fireLineObject = Instantiate(weapon.data.prefabFireLine, weapon.firePointTransform.position, weapon.firePointTransform.rotation, weapon.firePointTransform.transform);
+            GameObject fireLineObject = Instantiate(weapon.data.prefabFireLine, weapon.firePointTransform.position, weapon.firePointTransform.rotation, weapon.firePointTransform);
             weapon.fireLines[i] = fireLineObject.GetComponent<LineRenderer>();
         }
         Debug.Log(weapon.data.name + " | SetupFireLine length: " + weapon.fireLines.Length);
@@ -912,7 +912,7 @@ public class WeaponManager : SerializedMonoBehaviour
         }
 
         RaycastHit _fireHit;
-        if (Physics.Raycast(rayOrigin, CurrentWeapon.firePointTransform.transform.forward, out _fireHit, CurrentWeapon.data.range))
+        if (Physics.Raycast(rayOrigin, CurrentWeapon.firePointTransform.forward, out _fireHit, CurrentWeapon.data.range))
         {
             if (fireLine != null)
                 fireLine.SetPosition(1, _fireHit.point);
@@ -938,8 +938,8 @@ public class WeaponManager : SerializedMonoBehaviour
         else
         {
             if (fireLine != null)
-                fireLine.SetPosition(1, rayOrigin + CurrentWeapon.firePointTransform.transform.forward * CurrentWeapon.data.range);
-            Debug.DrawLine(rayOrigin, rayOrigin + CurrentWeapon.firePointTransform.transform.forward * CurrentWeapon.data.range, Color.blue, 2f);
+                fireLine.SetPosition(1, rayOrigin + CurrentWeapon.firePointTransform.forward * CurrentWeapon.data.range);
+            Debug.DrawLine(rayOrigin, rayOrigin + CurrentWeapon.firePointTransform.forward * CurrentWeapon.data.range, Color.blue, 2f);
         }
 
         // wait a certain amount of time before proceeding
@@ -979,7 +979,7 @@ public class WeaponManager : SerializedMonoBehaviour
         // Create a ray, position, looking forward
         Vector3 rayDirection = Random.insideUnitCircle * CurrentWeapon.data.spreadScaleLimit;
         rayDirection.z = CurrentWeapon.data.spreadZ;
-        rayDirection = CurrentWeapon.firePointTransform.transform.TransformDirection(rayDirection.normalized);
+        rayDirection = CurrentWeapon.firePointTransform.TransformDirection(rayDirection.normalized);
 
         Vector3 rayOrigin = CurrentWeapon.firePointTransform.position;
         RaycastHit _fireHit;
@@ -1071,11 +1071,11 @@ public class WeaponManager : SerializedMonoBehaviour
         if (shareAmmoOfSameType && !CurrentWeapon.data.infiniteAmmo)
         {
             // The ammo check always uses CurrentWeapon's type and totals, not those of _weapon.
-            hasAmmo = ammoPool[CurrentWeaponAmmoType].total > 0 ? true : false;
+            hasAmmo = ammoPool[CurrentWeaponAmmoType].total > 0;
         }
         else
         {
-            hasAmmo = CurrentWeapon.data.Total > 0 ? true : false;
+            hasAmmo = CurrentWeapon.data.Total > 0;
         }
 
         // A reload starts only when the magazine is short of ammoMagazineMax, the weapon is not
@@ -1489,7 +1489,7 @@ public class WeaponManager : SerializedMonoBehaviour
         {
             // The holder is not turned while reloading, so the weapon keeps its pose for the whole
             // reload.
-            weaponHolder.transform.LookAt(aimPoint);
+            weaponHolder.LookAt(aimPoint);
         }
     }
 
