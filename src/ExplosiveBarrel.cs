@@ -68,9 +68,6 @@ public class ExplosiveBarrel : Character
                     // Only affect non player 
                     if (!collider.CompareTag("Player") && collider.GetComponent<Rigidbody>() != null)
                     {
-                        // Set force
-                        float force = 1 - Mathf.Clamp01(distance / data.explosionRadius);
-                        force *= data.explosionForce;
                         // Unity applies its own distance falloff; the upward modifier of 3 lifts
                         // objects as they are pushed.
                         collider.GetComponent<Rigidbody>().AddExplosionForce(data.explosionForce, transform.position, data.explosionRadius, 3f);
